@@ -211,14 +211,14 @@ namespace PanoramaCam
         #endregion
 
         #region フォーム設定
-        private string IMAGE_DIRECTORY = @".\image";
-        private string TMP_DIRECTORY = @".\tmp";
-        private string ENBLEND_FILE = @".\enblend.exe";
-        private string SETTING_FILE = @".\setting.txt";
-        private string NETWORK_FOLDER_FILE = @".\setting_net.txt";
-        private string IMAGE_POSITION_FILE = @".\image_position.txt";
-        private string COMMAND_FILE = @".\command-default.txt";
-        private string WEBCAM_SETTING_FILE = @".\tmp\setting_webcam.txt";
+        private string IMAGE_DIRECTORY = @"./image";
+        private string TMP_DIRECTORY = @"./tmp";
+        private string ENBLEND_FILE = @"./enblend.exe";
+        private string SETTING_FILE = @"./setting.txt";
+        private string NETWORK_FOLDER_FILE = @"./setting_net.txt";
+        private string IMAGE_POSITION_FILE = @"./image_position.txt";
+        private string COMMAND_FILE = @"./command-default.txt";
+        private string WEBCAM_SETTING_FILE = @"./tmp/setting_webcam.txt";
 
         /// <summary>
         /// webカム設定ファイルの初期化が終了したか
@@ -1620,9 +1620,9 @@ namespace PanoramaCam
         private void AutoSaveImage(Bitmap image, int num)
         {
 
-            String wfile = TMP_DIRECTORY + @"\" + num + "-w.tif";
-            String destNormalFile = TMP_DIRECTORY + @"\" + num + ".jpg";
-            String destThumbFile = TMP_DIRECTORY + @"\" + num + "-mini.jpg";
+            String wfile = TMP_DIRECTORY + @"/" + num + "-w.tif";
+            String destNormalFile = TMP_DIRECTORY + @"/" + num + ".jpg";
+            String destThumbFile = TMP_DIRECTORY + @"/" + num + "-mini.jpg";
 
             Bitmap cropped = image.Clone(IMAGE_RECT_CROPPED, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
@@ -1804,7 +1804,7 @@ namespace PanoramaCam
         private void CreatePanoramaImage(String filename)
         {
             panoramaJpeg = filename;
-            panoramaThumbJpeg = Path.GetDirectoryName(panoramaJpeg) + @"\" + Path.GetFileNameWithoutExtension(panoramaJpeg) + "-mini.jpg";
+            panoramaThumbJpeg = Path.GetDirectoryName(panoramaJpeg) + @"/" + Path.GetFileNameWithoutExtension(panoramaJpeg) + "-mini.jpg";
 
             String files = "";
 
@@ -1813,7 +1813,7 @@ namespace PanoramaCam
             {
                 //ファイル名を連結する
                 files="";
-                String outfile = TMP_DIRECTORY+ @"\" + @"panorama_tmp_" + i + ".tif";
+                String outfile = TMP_DIRECTORY+ @"/" + @"panorama_tmp_" + i + ".tif";
 
                 for (int j = 0; j < panoramaXMax; j++)
                 {
@@ -1836,11 +1836,11 @@ namespace PanoramaCam
             }
 
             //縦で合成
-            String outfileTotal =TMP_DIRECTORY+ @"\panorama.tif";
+            String outfileTotal =TMP_DIRECTORY+ @"/panorama.tif";
             files = "";
             for (int i = 0; i < panoramaYMax; i++)
             {
-                String outfile =TMP_DIRECTORY+ @"\" + @"panorama_tmp_" + i + ".tif";
+                String outfile =TMP_DIRECTORY+ @"/" + @"panorama_tmp_" + i + ".tif";
                 files = files + " " + outfile;
             }
 
@@ -1887,7 +1887,7 @@ namespace PanoramaCam
         private String CalcImageName(DateTime date,int cnt)
         {
             String filename = "";
-            filename = String.Format(@"{0}\{1}{2:00}{3:00}_{4}.jpg",
+            filename = String.Format(@"{0}/{1}{2:00}{3:00}_{4}.jpg",
                                                   IMAGE_DIRECTORY,
                                                   date.Year,
                                                   date.Month,
@@ -1977,15 +1977,15 @@ namespace PanoramaCam
             //x1の中で一番小さい数値を導出
             foreach (int ix in x1s.Values)
 			{
-                 if (ix < result.Width)
-                     result.Width = ix;
+                 if (ix - result.X < result.Width)
+                     result.Width = ix - result.X;
 			}
 
             //y1の中で一番小さい数値を導出
             foreach (int ix in y1s.Values)
 			{
-                 if (ix < result.Height)
-                     result.Height = ix;
+                 if (ix - result.Y < result.Height)
+                     result.Height = ix - result.Y;
 			}
 
             //x0+width>xorg_l なら　width=xorg_l-x0;
@@ -3146,7 +3146,7 @@ namespace PanoramaCam
                 {
                     int num = int.Parse(mc.Groups[1].Value);
 
-                    String wfile = TMP_DIRECTORY + @"\" + num + "-w.tif";
+                    String wfile = TMP_DIRECTORY + @"/" + num + "-w.tif";
 
                     //アルファ値調整したいので
                     Bitmap bitmap = new Bitmap(Image.FromFile(file));

@@ -64,6 +64,17 @@ namespace PanoramaCam
         {
         }
 
+        public DSCapture(CaptureForm parentForm, Panel videoPanel, int videoNum)
+        {
+            this.parentForm = parentForm;
+            this.videoPanel = videoPanel;
+            this.videoNum = videoNum;
+
+            /* Find the video input devices and start the one numbered videoNum */
+            if (!DShowNET.Device.DsDev.GetDevicesOfCat(FilterCategory.VideoInputDevice, out this.captureDevices) || videoNum >= this.captureDevices.Count) return;
+            this.active = InitVideo(((DShowNET.Device.DsDevice)this.captureDevices[videoNum]).Mon);
+        }
+
         [DllImport("olepro32.dll", CharSet = CharSet.Unicode, ExactSpelling = true)]
         private static extern int OleCreatePropertyFrame(
         IntPtr hwndOwner, /* Parent window */
@@ -400,12 +411,14 @@ namespace PanoramaCam
                 if ((width & 3) != 0 || width < 32 || width > 4096 || height < 32 || height > 4096) return;
                 int stride = width * 3;
 
-                GCHandle pinnedArray = GCHandle.Alloc(this.frameArray, GCHandleType.Pinned);
-                int frameArrayIntPtr = pinnedArray.AddrOfPinnedObject().ToInt32();
-                frameArrayIntPtr += (height - 1) * stride;
-
-                this.capturedBitmap = new Bitmap(width, height, -stride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, (IntPtr)frameArrayIntPtr);
-                pinnedArray.Free();
+                /* Copy the bottom-up rows into a bitmap that owns its pixels: Mono's GDI+ can't draw or copy a 24-bit bitmap over the caller's buffer */
+                this.capturedBitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                System.Drawing.Imaging.BitmapData bitmapData = this.capturedBitmap.LockBits(new Rectangle(0, 0, width, height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                for (int y = 0; y < height; y++)
+                {
+                    Marshal.Copy(this.frameArray, (height - 1 - y) * stride, new IntPtr(bitmapData.Scan0.ToInt64() + (long)y * bitmapData.Stride), stride);
+                }
+                this.capturedBitmap.UnlockBits(bitmapData);
                 this.frameArray = null;
 
                 this.updatedFlag = true;

@@ -71,7 +71,7 @@ namespace PanoramaCam
 			Int32 dwIoControlCode,
 			ref PARAM_VENDOR_REQUEST_WRITE lpInBuffer,
 			Int32 nInBufferSize,
-			ref object lpOutBuffer,
+			IntPtr lpOutBuffer,
 			Int32 nOutBufferSize,
 			ref Int32 lpBytesReturned,
 			Int32 lpOverlapped
@@ -296,7 +296,6 @@ namespace PanoramaCam
 			Int32 BytesReturned = 0;
 			Int32 iRet = 0;
 			PARAM_VENDOR_REQUEST_WRITE param;
-			object param2 = null;
 			param.function			= URB_FUNCTION_VENDOR_DEVICE;
 			param.transferFlags		= 0;
 			param.reservedBits		= 0;
@@ -315,7 +314,7 @@ namespace PanoramaCam
 			param.buf[3]			= cmd[3];
 
 			iRet = DeviceIoControl(handle, IOCTL_BULKUSB_VENDORREQUEST_OUT,
-										ref param, sendSize, ref param2, 0, ref BytesReturned, 0);
+										ref param, sendSize, IntPtr.Zero, 0, ref BytesReturned, 0);
 
 			wLength = (short)BytesReturned;
 			return(iRet);
