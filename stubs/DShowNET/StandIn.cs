@@ -9,7 +9,6 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
-using DShowNET.Device;
 
 namespace DShowNET
 {
