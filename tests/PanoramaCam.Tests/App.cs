@@ -38,6 +38,17 @@ namespace PanoramaCam.Tests
             Environment.CurrentDirectory = Folder;
         }
 
+        /// <summary>
+        /// A folder of this machine's sshd that the upload user may write to.
+        /// </summary>
+        public static string ServerFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "panoramacam-server-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Process.Start("chmod", "777 " + folder).WaitForExit();
+            return folder;
+        }
+
         public string DeviceFile
         {
             get { return Path.Combine(Folder, "dev", "filtCtlp0"); }

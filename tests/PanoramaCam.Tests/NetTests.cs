@@ -9,17 +9,6 @@ namespace PanoramaCam.Tests
 {
     public class NetTests
     {
-        /// <summary>
-        /// A folder of this machine's sshd that the upload user may write to.
-        /// </summary>
-        private static string ServerFolder()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "panoramacam-server-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Process.Start("chmod", "777 " + folder).WaitForExit();
-            return folder;
-        }
-
         private static void WriteDestination(string folder, string pass, bool savePass)
         {
             NetSetting net = new NetSetting(0, "local", "localhost", folder + "/", App.SshUser, pass, savePass);
@@ -78,7 +67,7 @@ namespace PanoramaCam.Tests
         {
             using (App app = new App())
             {
-                string server = ServerFolder();
+                string server = App.ServerFolder();
                 WriteDestination(server, "", false);
                 File.WriteAllText("image/20261213_0.jpg", "panorama");
                 File.WriteAllText("image/20261213_0-mini.jpg", "thumbnail");
@@ -118,7 +107,7 @@ namespace PanoramaCam.Tests
             {
                 string yesterday = DateTime.Now.AddDays(-1).ToString("yyyyMMdd");
                 string today = DateTime.Now.ToString("yyyyMMdd");
-                string server = ServerFolder();
+                string server = App.ServerFolder();
                 WriteDestination(server, App.SshPassword, true);
                 foreach (string folder in new[] { "image", server })
                 {

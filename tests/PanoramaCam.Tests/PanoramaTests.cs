@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -33,9 +32,7 @@ namespace PanoramaCam.Tests
         {
             using (App app = new App())
             {
-                string server = Path.Combine(Path.GetTempPath(), "panoramacam-server-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(server);
-                Process.Start("chmod", "777 " + server).WaitForExit();
+                string server = App.ServerFolder();
                 File.WriteAllText("setting_net.txt", new NetSetting(0, "local", "localhost", server + "/", App.SshUser, App.SshPassword, true) + "\n");
                 File.WriteAllText("round.txt", "H\nC\nR5\nC\n");
                 app.Start();
