@@ -49,6 +49,15 @@ namespace PanoramaCam.Tests
             return folder;
         }
 
+        /// <summary>
+        /// setting_net.txt with the one destination "local": folder on this machine's sshd.
+        /// </summary>
+        public static void WriteDestination(string folder, string pass, bool savePass)
+        {
+            NetSetting net = new NetSetting(0, "local", "localhost", folder + "/", SshUser, pass, savePass);
+            File.WriteAllText("setting_net.txt", net + "\n");
+        }
+
         public string DeviceFile
         {
             get { return Path.Combine(Folder, "dev", "filtCtlp0"); }

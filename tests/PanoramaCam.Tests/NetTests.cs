@@ -9,12 +9,6 @@ namespace PanoramaCam.Tests
 {
     public class NetTests
     {
-        private static void WriteDestination(string folder, string pass, bool savePass)
-        {
-            NetSetting net = new NetSetting(0, "local", "localhost", folder + "/", App.SshUser, pass, savePass);
-            File.WriteAllText("setting_net.txt", net + "\n");
-        }
-
         private static Action<Form> NetFormAnswer(string name, string pass, bool savePass)
         {
             return dialog =>
@@ -68,7 +62,7 @@ namespace PanoramaCam.Tests
             using (App app = new App())
             {
                 string server = App.ServerFolder();
-                WriteDestination(server, "", false);
+                App.WriteDestination(server, "", false);
                 File.WriteAllText("image/20261213_0.jpg", "panorama");
                 File.WriteAllText("image/20261213_0-mini.jpg", "thumbnail");
                 app.Start();
@@ -108,7 +102,7 @@ namespace PanoramaCam.Tests
                 string yesterday = DateTime.Now.AddDays(-1).ToString("yyyyMMdd");
                 string today = DateTime.Now.ToString("yyyyMMdd");
                 string server = App.ServerFolder();
-                WriteDestination(server, App.SshPassword, true);
+                App.WriteDestination(server, App.SshPassword, true);
                 foreach (string folder in new[] { "image", server })
                 {
                     File.WriteAllText(Path.Combine(folder, yesterday + "_0.jpg"), "old");

@@ -33,7 +33,7 @@ namespace PanoramaCam.Tests
             using (App app = new App())
             {
                 string server = App.ServerFolder();
-                File.WriteAllText("setting_net.txt", new NetSetting(0, "local", "localhost", server + "/", App.SshUser, App.SshPassword, true) + "\n");
+                App.WriteDestination(server, App.SshPassword, true);
                 File.WriteAllText("round.txt", "H\nC\nR5\nC\n");
                 app.Start();
                 UseSmallGrid(app);
