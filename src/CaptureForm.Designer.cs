@@ -236,6 +236,11 @@ namespace PanoramaCam
         private BufferedGraphics graphicsBuffer = null;
 
         /// <summary>
+        /// パノラマプレビューの描画先
+        /// </summary>
+        private Graphics panelGraphics = null;
+
+        /// <summary>
         /// グラフィック更新中かどうか
         /// </summary>
         private bool graphicUpdating = false;
@@ -1314,7 +1319,7 @@ namespace PanoramaCam
                     Match m = Regex.Match(file, restr);
                     if (m.Success)
                     {
-                        result = int.Parse(m.Groups[1].ToString());
+                        result = int.Parse(m.Groups[1].ToString()) + 1;
                         if (result > panoramaCntOfDay)
                         {
                             panoramaCntOfDay = result;
@@ -1597,6 +1602,7 @@ namespace PanoramaCam
                     Bitmap image = new Bitmap(dsCapture1.CapturedBitmap);
                     //画像を保存する
                     AutoSaveImage(image, autoSaveCnt);
+                    image.Dispose();
                     autoSaveCnt++;
                     autoSaveBusy = false;
                 }
@@ -1609,6 +1615,15 @@ namespace PanoramaCam
             catch (Exception e)
             {
                 PrintError(e.ToString());
+            }
+            finally
+            {
+                //失敗しても次の撮影を待たせない
+                if (autoSaveBusy)
+                {
+                    autoSaveCnt++;
+                    autoSaveBusy = false;
+                }
             }
         }
 
@@ -1647,8 +1662,13 @@ namespace PanoramaCam
                 }
                 else
                 {
+                    ((Bitmap)panoramaThumbHolder[num]).Dispose();
                     panoramaThumbHolder[num] = thumbnail;
                 }
+            }
+            else
+            {
+                thumbnail.Dispose();
             }
 
             cropped.Dispose();
@@ -1878,6 +1898,10 @@ namespace PanoramaCam
 
             //写しておく
             thumbnail.Save(panoramaThumbJpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
+
+            thumbnail.Dispose();
+            cropped.Dispose();
+            image.Dispose();
         }
 
         /// <summary>
@@ -2144,6 +2168,7 @@ namespace PanoramaCam
         /// </summary>
         private void SshRxWorker()
         {
+            SshStream rxSsh = ssh;
             try
             {
                 while (true)
@@ -2167,7 +2192,7 @@ namespace PanoramaCam
             }
             finally
             {
-                if (ssh != null) ssh.Close();
+                if (rxSsh != null) rxSsh.Close();
             }
         }
 
@@ -2384,6 +2409,7 @@ namespace PanoramaCam
                 result = false;
             }
             finally { 
+                if (ssh != null) ssh.Close();
             }
             return result;
         }
@@ -2965,14 +2991,28 @@ namespace PanoramaCam
         {
             panoramaXMax = (int)numericUpDownPanoramaX.Value;
             InitGraphics();
+            ResizePanoramaTables();
         }
 
         private void numericUpDownPanoramaY_ValueChanged(object sender, EventArgs e)
         {
             panoramaYMax = (int)numericUpDownPanoramaY.Value;
             InitGraphics();
+            ResizePanoramaTables();
         }
 
+
+        /// <summary>
+        /// 枚数に合わせて画像のファイル名と位置，アルファ値，サムネールの位置を作り直す
+        /// </summary>
+        private void ResizePanoramaTables()
+        {
+            panoramaFiles = new String[panoramaYMax * panoramaXMax];
+            panoramaRectHolder.Clear();
+            InitPanoramaPosition();
+            GetPanoramaAlpha();
+            CalcThumbPosition();
+        }
 
         #endregion
 
@@ -3036,15 +3076,17 @@ namespace PanoramaCam
                 if (mc.Success)
                 {
                     int num = int.Parse(mc.Groups[1].Value);
+                    Image image = Image.FromFile(file);
                     if (panoramaThumbHolder.Contains(num))
                     {
-                        panoramaThumbHolder[num] = new Bitmap(Image.FromFile(file));
+                        panoramaThumbHolder[num] = new Bitmap(image);
                     }
                     else
                     {
-                        panoramaThumbHolder.Add(num, new Bitmap(Image.FromFile(file)));
+                        panoramaThumbHolder.Add(num, new Bitmap(image));
 
                     }
+                    image.Dispose();
 
                 }
             }
@@ -3149,11 +3191,15 @@ namespace PanoramaCam
                     String wfile = TMP_DIRECTORY + @"/" + num + "-w.tif";
 
                     //アルファ値調整したいので
-                    Bitmap bitmap = new Bitmap(Image.FromFile(file));
+                    Image image = Image.FromFile(file);
+                    Bitmap bitmap = new Bitmap(image);
+                    image.Dispose();
                     AddAlphaBytes(ref bitmap, (byte[,])panoramaAlphaHolder[num]);
 
                     Bitmap wide=CreateWideImage(bitmap, num);
                     wide.Save(wfile, System.Drawing.Imaging.ImageFormat.Tiff);
+                    bitmap.Dispose();
+                    wide.Dispose();
 
                 }
                 toolStripProgressBar1.PerformStep();
@@ -3177,9 +3223,15 @@ namespace PanoramaCam
             panelPanorama.Width = panoramaXMax * THUMBNAIL_SIZE.Width;
             panelPanorama.Height = panoramaYMax * THUMBNAIL_SIZE.Height;
 
+            if (graphicsBuffer != null)
+            {
+                graphicsBuffer.Dispose();
+                panelGraphics.Dispose();
+            }
+            panelGraphics = panelPanorama.CreateGraphics();
             currentContext = BufferedGraphicsManager.Current;
             graphicsBuffer = currentContext.Allocate(
-                                    panelPanorama.CreateGraphics(), panelPanorama.DisplayRectangle);
+                                    panelGraphics, panelPanorama.DisplayRectangle);
         }
 
         /// <summary>
@@ -3251,7 +3303,7 @@ namespace PanoramaCam
         /// <summary>
         /// エントリーポイント
         /// </summary>
-        [MTAThread]
+        [STAThread]
         static void Main()
         {
             CaptureForm mainForm = new CaptureForm();

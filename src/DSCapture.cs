@@ -531,7 +531,7 @@ namespace PanoramaCam
         /* Open detailed property dialog */
         public void ShowDetailPropertyPages()
         {
-            propertyThread = new Thread(new ThreadStart(ShowDetailPropertyWorker)); propertyThread.Start();
+            propertyThread = new Thread(new ThreadStart(ShowDetailPropertyWorker)); propertyThread.SetApartmentState(ApartmentState.STA); propertyThread.Start();
         }
 
         /* Run as different thread because to prevent the GUI thread from stopping */

@@ -239,7 +239,8 @@ namespace PanoramaCam
 				// about 500 ms with the pauses.
 				for(int n = 0; n < command.value; n++)
 				{
-					ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[num2],(short)4);
+					if (ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[num2],(short)4) == 0)
+						return false;
 					// The 100 ms pause spaces out successive step requests to the camera.
 					System.Threading.Thread.Sleep(100);
 				}
@@ -263,10 +264,12 @@ namespace PanoramaCam
 
 			try
 			{
-				ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[(int)QCamCtrl.COMMAND_ID_HOME1],(short)4);
-				// HOME1 and HOME2 are always sent in this order, with a 1.5 s gap between them.
+				if (ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[(int)QCamCtrl.COMMAND_ID_HOME1],(short)4) == 0)
+					return false;
+				// HOME1 and HOME2 are sent in this order, with a 1.5 s gap between them.
 				System.Threading.Thread.Sleep(1500);
-				ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[(int)QCamCtrl.COMMAND_ID_HOME2],(short)4);
+				if (ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[(int)QCamCtrl.COMMAND_ID_HOME2],(short)4) == 0)
+					return false;
 
 				return true;
 			}

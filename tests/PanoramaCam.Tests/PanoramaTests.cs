@@ -35,6 +35,7 @@ namespace PanoramaCam.Tests
                 string server = App.ServerFolder();
                 App.WriteDestination(server, App.SshPassword, true);
                 File.WriteAllText("round.txt", "H\nC\nR5\nC\n");
+                File.WriteAllText("image/" + Today + "_0.jpg", "earlier");
                 app.Start();
                 UseSmallGrid(app);
                 Assert.Equal(new Size(120, 44), app.Get<Panel>("panelPanorama").Size);
@@ -43,21 +44,41 @@ namespace PanoramaCam.Tests
 
                 app.Click("buttonWebcamStart_Click");
                 Assert.False(app.Get<Button>("buttonWebcamStart").Enabled);
-                Assert.True(App.PumpUntil(() => app.Get<int>("panoramaCntOfDay") == 1, 120));
+                Assert.True(App.PumpUntil(() => app.Get<int>("panoramaCntOfDay") == 2, 120));
 
                 foreach (string file in new[] { "0.jpg", "0-mini.jpg", "0-w.tif", "1.jpg", "1-mini.jpg", "1-w.tif" })
                 {
                     Assert.True(File.Exists("tmp/" + file), file);
                 }
-                Assert.Equal(new Size(600, 220), SizeOf("image/" + Today + "_0.jpg"));
-                Assert.Equal(new Size(300, 110), SizeOf("image/" + Today + "_0-mini.jpg"));
+                // the day's earlier panorama is kept, the new one takes the next number
+                Assert.Equal("earlier", File.ReadAllText("image/" + Today + "_0.jpg"));
+                Assert.Equal(new Size(600, 220), SizeOf("image/" + Today + "_1.jpg"));
+                Assert.Equal(new Size(300, 110), SizeOf("image/" + Today + "_1-mini.jpg"));
                 Assert.Equal(2, app.Get<Hashtable>("panoramaThumbHolder").Count);
                 Assert.Equal(new[] { "00 5A 00 5A", "80 EE C0 F8" }.Concat(Enumerable.Repeat("80 00 00 00", 5)), app.DeviceLines());
-                Assert.Equal(new[] { Today + "_0-mini.jpg", Today + "_0.jpg", "setting_webcam.txt" }, Directory.GetFiles(server).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
+                Assert.Equal(new[] { Today + "_1-mini.jpg", Today + "_1.jpg", "setting_webcam.txt" }, Directory.GetFiles(server).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
 
                 app.Click("buttonWebcamStop_Click");
                 Assert.True(app.Get<Button>("buttonWebcamStart").Enabled);
                 Assert.False(app.Get<Button>("buttonWebcamStop").Enabled);
+            }
+        }
+
+        [Fact]
+        public void ARoundGoesOnWhenAStillCannotBeSaved()
+        {
+            using (App app = new App())
+            {
+                File.WriteAllText("round.txt", "C\nC\n");
+                // a folder stands where the first still is to be written
+                Directory.CreateDirectory("tmp/0.jpg");
+                app.Start();
+                UseSmallGrid(app);
+                app.Get<TextBox>("textBoxQcamCommand").Text = "./round.txt";
+
+                app.Click("buttonWebcamStart_Click");
+                Assert.True(App.PumpUntil(() => File.Exists("tmp/1.jpg"), 20));
+                app.Click("buttonWebcamStop_Click");
             }
         }
 
@@ -119,6 +140,11 @@ namespace PanoramaCam.Tests
                 Assert.Equal(0, first[260, 0]);
                 Assert.Equal(0, first[299, 219]);
                 Assert.True(second.Cast<byte>().All(alpha => alpha == 0xff));
+
+                // a grown grid gives the new images their places and alpha: the last of 6 x 3 is saved at its place
+                app.Get<NumericUpDown>("numericUpDownPanoramaX").Value = 6;
+                using (Bitmap frame = new Bitmap(320, 240)) app.Call("AutoSaveImage", frame, 17);
+                Assert.Equal(new Size(1800, 660), SizeOf("tmp/17-w.tif"));
             }
         }
 
