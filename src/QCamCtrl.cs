@@ -147,7 +147,7 @@ namespace PanoramaCam
 				deviceIDHolder.Add(deviceIDHolder.Count, devIndex);
 				// The handle only proves the device exists. It is closed right away so that Open
 				// can create its own handle later.
-				CloseHandle((Int32)IOCTLhandle);
+				CloseHandle(IOCTLhandle);
 			}
 
 			m_hctlUSB = -1;
@@ -225,13 +225,13 @@ namespace PanoramaCam
 
 			try
 			{
-				int num2 = -1;
+				int commandID = -1;
 				switch(command.command)
 				{
-					case "U": num2 = (int)QCamCtrl.COMMAND_ID_UP; break;
-					case "D": num2 = (int)QCamCtrl.COMMAND_ID_DOWN; break;
-					case "L": num2 = (int)QCamCtrl.COMMAND_ID_LEFT; break;
-					case "R": num2 = (int)QCamCtrl.COMMAND_ID_RIGHT;break;
+					case "U": commandID = QCamCtrl.COMMAND_ID_UP; break;
+					case "D": commandID = QCamCtrl.COMMAND_ID_DOWN; break;
+					case "L": commandID = QCamCtrl.COMMAND_ID_LEFT; break;
+					case "R": commandID = QCamCtrl.COMMAND_ID_RIGHT;break;
 					default:break;
 				}
 			
@@ -239,7 +239,7 @@ namespace PanoramaCam
 				// about 500 ms with the pauses.
 				for(int n = 0; n < command.value; n++)
 				{
-					if (ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[num2],(short)4) == 0)
+					if (ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[commandID],COMMAND_BYTE_LENGTH) == 0)
 						return false;
 					// The 100 ms pause spaces out successive step requests to the camera.
 					System.Threading.Thread.Sleep(100);
@@ -264,11 +264,11 @@ namespace PanoramaCam
 
 			try
 			{
-				if (ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[(int)QCamCtrl.COMMAND_ID_HOME1],(short)4) == 0)
+				if (ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[QCamCtrl.COMMAND_ID_HOME1],COMMAND_BYTE_LENGTH) == 0)
 					return false;
 				// HOME1 and HOME2 are sent in this order, with a 1.5 s gap between them.
 				System.Threading.Thread.Sleep(1500);
-				if (ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[(int)QCamCtrl.COMMAND_ID_HOME2],(short)4) == 0)
+				if (ClassVendorRequestWrite(m_hctlUSB, COMMAND_BYTES[QCamCtrl.COMMAND_ID_HOME2],COMMAND_BYTE_LENGTH) == 0)
 					return false;
 
 				return true;
