@@ -46,8 +46,7 @@ namespace PanoramaCam
                 Boolean savePassFlag = Boolean.Parse(arrItems[6]);
 
                 id = int.Parse(arrItems[0]);
-                NetSetting TabAppItemData = new NetSetting(id, arrItems[1], arrItems[2], arrItems[3], arrItems[4], arrItems[5], savePassFlag);
-                return TabAppItemData;
+                return new NetSetting(id, arrItems[1], arrItems[2], arrItems[3], arrItems[4], arrItems[5], savePassFlag);
             }
             catch (Exception)
             {
@@ -57,15 +56,11 @@ namespace PanoramaCam
 
         public override string ToString()
         {
-            string tabAppItemData = "";
-
             String savePass;
             if (!savePassFlag) savePass = "";
             else savePass = pass;
 
-            tabAppItemData = String.Format("{1}{0}{2}{0}{3}{0}{4}{0}{5}{0}{6}{0}{7}", Delimiter, id, name, host, path, user, savePass, savePassFlag);
-
-            return tabAppItemData;
+            return String.Format("{1}{0}{2}{0}{3}{0}{4}{0}{5}{0}{6}{0}{7}", Delimiter, id, name, host, path, user, savePass, savePassFlag);
         }
     }
 }
