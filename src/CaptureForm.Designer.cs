@@ -1884,8 +1884,8 @@ namespace PanoramaCam
             if (imageRegion == Rectangle.Empty)
             {
                 imageRegion = CalcImageRegion(panoramaRectHolder, image.Size);
-                int sw = (int)(imageRegion.Width*((double)(double)numericUpDownThumb.Value*0.01));
-                int sh = (int)(imageRegion.Height*((double)(double)numericUpDownThumb.Value * 0.01));
+                int sw = (int)(imageRegion.Width*((double)numericUpDownThumb.Value*0.01));
+                int sh = (int)(imageRegion.Height*((double)numericUpDownThumb.Value * 0.01));
                 //サムネイルの座標は原点で固定
                 thumbRegion = new Rectangle(0, 0, sw, sh);
             }
@@ -1910,14 +1910,12 @@ namespace PanoramaCam
         /// <returns></returns>
         private String CalcImageName(DateTime date,int cnt)
         {
-            String filename = "";
-            filename = String.Format(@"{0}/{1}{2:00}{3:00}_{4}.jpg",
+            return String.Format(@"{0}/{1}{2:00}{3:00}_{4}.jpg",
                                                   IMAGE_DIRECTORY,
                                                   date.Year,
                                                   date.Month,
                                                   date.Day,
                                                   cnt);
-            return filename;
         }
         /// <summary>
         /// 写真のヘッダを算出する．
@@ -1925,12 +1923,10 @@ namespace PanoramaCam
         /// <returns></returns>
         private String CalcImageHeader(DateTime date)
         {
-            String filename = "";
-            filename=String.Format(@"{0}{1:00}{2:00}",
+            return String.Format(@"{0}{1:00}{2:00}",
                                                   date.Year,
                                                   date.Month,
                                                   date.Day);
-            return filename;
         }
 
         /// <summary>
@@ -2257,7 +2253,7 @@ namespace PanoramaCam
 
             if (DialogResult.OK == ofd.ShowDialog())
             {
-                textBoxQcamCommand.Text = Regex.Replace(ofd.FileName.ToString(), Regex.Escape(Application.StartupPath), ".");
+                textBoxQcamCommand.Text = Regex.Replace(ofd.FileName, Regex.Escape(Application.StartupPath), ".");
             }
         }
 

@@ -135,7 +135,7 @@ namespace PanoramaCam
                 moniker.BindToObject(null, null, ref capFilterID, out capObject); /* Create a capture filter for the device */
                 captureFilter = (IBaseFilter)capObject;
 
-                this.specifyPropertyPages = (ISpecifyPropertyPages)(object)captureFilter;
+                this.specifyPropertyPages = (ISpecifyPropertyPages)captureFilter;
 
                 capObject = null;
                 return true;
